@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using TaleWorlds.CampaignSystem;
+using TaleWorlds.ObjectSystem;
+
+namespace ChangingCulture.CustomClass
+{
+	/// <summary>
+	/// Culture state kept for one object. The isPause field stops its culture from changing. The
+	/// culturesRating list holds the ratings used to pick the culture it moves toward.
+	/// </summary>
+	class CultureRecord
+	{
+		internal MBObjectBase mbObject;
+		internal CultureObject originCulrure;
+		internal CultureObject currentCulrure;
+		internal List<CultureRating> culturesRating;
+		internal bool isPause;
+
+		public CultureRecord(MBObjectBase mbObject, CultureObject originCulrure, CultureObject currentCulrure, List<CultureRating> culturesRating, bool isPause)
+		{
+			this.mbObject = mbObject;
+			this.originCulrure = originCulrure;
+			this.currentCulrure = currentCulrure;
+			this.culturesRating = culturesRating;
+			this.isPause = isPause;
+		}
+	}
+}
