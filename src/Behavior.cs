@@ -343,10 +343,9 @@ namespace ChangingCulture
             List<Clan> clans = GetClanList().Where(x => x.Culture != x.Kingdom.Culture || GetMaxCultureRating(GetCultureRecord(x)?.culturesRating ?? new List<CultureRating>()) < 100f).ToList();
             foreach (var clan in clans)
             {
-                // With PlayerFactionOnly, this condition excludes the player clan rather than
-                // limiting updates to it. This is the opposite of the settlement and kingdom
-                // checks.
-                if ((playerFactionOnly && clan != Clan.PlayerClan) || (!playerFactionOnly)) UpdateCultureRatingRecord(clan);
+                // With PlayerFactionOnly, only the player clan, or a clan in a kingdom the player
+                // leads, drifts toward its kingdom's culture.
+                if ((playerFactionOnly && (clan == Clan.PlayerClan || clan.Kingdom.Leader == Hero.MainHero)) || (!playerFactionOnly)) UpdateCultureRatingRecord(clan);
                 if (IsCultureNeedChange(clan))
                 {
                     if (clan == Clan.PlayerClan)
@@ -687,9 +686,9 @@ namespace ChangingCulture
                     bool isAdd;
                     if (rating.rating < kingdomProportion) overCount++;
                     if (rating.rating > kingdomProportion) belowCount++;
-                    // isAdd is always false, because a rating cannot be both below and above the
-                    // target. So every rating drops by one step each tick.
-                    SetCultureRatingValue(rating, isAdd = (rating.rating < kingdomProportion) && (rating.rating > kingdomProportion));
+                    // A rating below the kingdom's share of its culture rises toward it; any other
+                    // drops by one step.
+                    SetCultureRatingValue(rating, isAdd = rating.rating < kingdomProportion);
                 }
                 if ((overCount != belowCount) && overCount > 0 && belowCount > 0)
                 {
