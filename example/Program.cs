@@ -9,12 +9,19 @@ using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.GameMenus;
 using TaleWorlds.CampaignSystem.Settlements;
 using TaleWorlds.Core;
+using TaleWorlds.GauntletUI.Data;
 using TaleWorlds.Library;
 using TaleWorlds.MountAndBlade;
+using TaleWorlds.ScreenSystem;
 
 public static class Program
 {
 	public static string ModuleFolder => typeof(Program).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(x => x.Key == "ModuleFolder").Value;
+
+	/// <summary>
+	/// The movie of the screen's top layer, while one is open.
+	/// </summary>
+	public static GauntletMovie Screen => ScreenManager.TopScreen.Layers.LastOrDefault()?.Movie;
 
 	public static void Main(string[] args)
 	{
@@ -64,14 +71,23 @@ public static class Program
 				case "show":
 					Show();
 					break;
+				case "click":
+					Screen.Click(words[1]);
+					break;
+				case "screen":
+					break;
 				default:
-					Console.WriteLine("commands: days N, menu MENU, option MENU OPTION, yes, no, pick CULTURE, save, kingdom ID CLAN, show");
+					Console.WriteLine("commands: days N, menu MENU, option MENU OPTION, yes, no, pick CULTURE, save, kingdom ID CLAN, show, click COMMAND, screen");
 					break;
 			}
 		}
 		catch (Exception e)
 		{
 			Console.WriteLine($"cannot {line}: {e.Message}");
+		}
+		foreach (string widget in Screen?.Widgets ?? Enumerable.Empty<string>())
+		{
+			Console.WriteLine("  " + widget);
 		}
 		if (InformationManager.OpenInquiry != null && InformationManager.OpenInquiry != inquiry)
 		{

@@ -286,9 +286,7 @@ namespace ChangingCulture
         private void ChangePlayerKingdomCulture()
         {
             TextObject selectCultureText = new TextObject("Select");
-            // The prompt shows the player clan's culture, which may differ from the kingdom's
-            // culture being changed here.
-            TextObject currentClanCulture = new TextObject($"Current: {Clan.PlayerClan.Culture?.Name}");
+            TextObject currentClanCulture = new TextObject($"Current: {Clan.PlayerClan.Kingdom.Culture?.Name}");
             TextObject confirmText = new TextObject("Confirm");
             TextObject cancelText = new TextObject("Cancel");
             MBInformationManager.ShowMultiSelectionInquiry(

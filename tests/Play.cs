@@ -41,6 +41,8 @@ internal static class Play
 	/// </summary>
 	public static string Start(string kingdomsAndClans, string campaignId = null)
 	{
+		// A report screen that a failed test left open would keep the next one from opening.
+		Program.Screen?.Click("Close");
 		World.Load(XElement.Parse("<world>" + Cultures + kingdomsAndClans + "</world>"));
 		return Output(() => Campaign.Start(campaignId ?? Guid.NewGuid().ToString()));
 	}

@@ -79,7 +79,12 @@ namespace TaleWorlds.CampaignSystem
 
 		public void SelectMenuOption(string menuId, string optionId)
 		{
-			this.GetMenuOptions(menuId).First(x => x.OptionId == optionId).Consequence(new MenuCallbackArgs());
+			GameMenuOption option = this.GetMenuOptions(menuId).FirstOrDefault(x => x.OptionId == optionId);
+			if (option == null)
+			{
+				throw new InvalidOperationException($"the {menuId} menu shows no option {optionId}");
+			}
+			option.Consequence(new MenuCallbackArgs());
 		}
 	}
 

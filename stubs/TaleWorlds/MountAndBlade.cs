@@ -15,6 +15,10 @@ namespace TaleWorlds.MountAndBlade
 		/// The sub-modules the game has loaded; each game start is passed to all of them.
 		/// </summary>
 		public static List<MBSubModuleBase> Loaded { get; } = new List<MBSubModuleBase>();
+		/// <summary>
+		/// The folder of the module this sub-module was loaded from.
+		/// </summary>
+		public string ModuleFolder { get; private set; }
 
 		protected internal virtual void OnSubModuleLoad()
 		{
@@ -45,6 +49,7 @@ namespace TaleWorlds.MountAndBlade
 				Assembly assembly = Assembly.LoadFile(Path.Combine(binFolder, subModuleElement.Element("DLLName").Attribute("value").Value));
 				Type type = assembly.GetType(subModuleElement.Element("SubModuleClassType").Attribute("value").Value, true);
 				MBSubModuleBase subModule = (MBSubModuleBase)Activator.CreateInstance(type, true);
+				subModule.ModuleFolder = moduleFolder;
 				subModule.OnSubModuleLoad();
 				subModule.OnBeforeInitialModuleScreenSetAsRoot();
 				Loaded.Add(subModule);
