@@ -208,16 +208,14 @@ namespace ChangingCulture
                     CultureObject cultureObject = GetCultureObject(xmlManager.GetSettlementCultureStringId(settlement));
                     if (cultureObject != null)
                     {
-                        if (cultureObject != settlement.Culture)
-                        {
-                            SetCulture(settlement, cultureObject);
-                            // Notables are moved to the settlement's top-rated saved culture, and
-                            // their volunteers are rerolled to match.
-                            ChangeNobleCulture(settlement);
-                        }
+                        bool isCultureChanged = cultureObject != settlement.Culture;
+                        if (isCultureChanged) SetCulture(settlement, cultureObject);
                         // Only settlements keep a pause flag. A paused settlement keeps its
                         // ratings frozen on ticks.
                         CreateRecord(settlement, xmlManager.GetCultureRating(settlement), xmlManager.GetIsPause(settlement));
+                        // Notables are moved to the settlement's top-rated saved culture, and
+                        // their volunteers are rerolled to match. This reads the record made above.
+                        if (isCultureChanged) ChangeNobleCulture(settlement);
                     }
                 }
             }

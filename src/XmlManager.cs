@@ -168,7 +168,7 @@ namespace ChangingCulture
             }
 
 
-            if (SubModule.Config.EnableManuallyChangePlayerKingdomCulture)
+            if (SubModule.Config.EnableChangeKingdomCulture)
             {
                 xDocument = WritePlayerKingdomCulture(xDocument);
             }
