@@ -3,13 +3,10 @@ using System.Xml.Linq;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.Settlements;
 using TaleWorlds.Library;
-using TaleWorlds.ObjectSystem;
 using Xunit;
 
 public class DriftTests
 {
-	private static T Find<T>(string id) where T : MBObjectBase => MBObjectManager.Instance.GetObject<T>(id);
-
 	[Fact]
 	public void SettlementsClansAndKingdomsTakeTheirRulersCultures()
 	{
@@ -21,11 +18,11 @@ public class DriftTests
 
 		Assert.Contains("North has changed culture from Empire to Sturgia", output);
 		Assert.Contains("Aldmere has changed culture from Sturgia to Empire", output);
-		Hero elder = Find<Settlement>("aldmere").Notables.Single();
+		Hero elder = Play.Find<Settlement>("aldmere").Notables.Single();
 		Assert.Equal("empire", elder.Culture.StringId);
 		Assert.Equal(6, elder.VolunteerTypes.Length);
 		Assert.All(elder.VolunteerTypes.Where(x => x != null), x => Assert.Equal("empire", x.Culture.StringId));
-		Assert.Equal("sturgia", Find<Clan>("oleg").Culture.StringId);
+		Assert.Equal("sturgia", Play.Find<Clan>("oleg").Culture.StringId);
 
 		Assert.Contains("Varin has changed culture from Empire to Sturgia", Play.Run("days 9"));
 	}
@@ -40,7 +37,7 @@ public class DriftTests
 		Play.Run("days 30", "save");
 
 		Assert.All(XDocument.Load(Play.RecordFile).Descendants("rating").Attributes(), x => Assert.InRange(float.Parse(x.Value), 0, 100));
-		CharacterObject[] volunteers = Find<Settlement>("aldmere").Notables.SelectMany(x => x.VolunteerTypes).ToArray();
+		CharacterObject[] volunteers = Play.Find<Settlement>("aldmere").Notables.SelectMany(x => x.VolunteerTypes).ToArray();
 		Assert.Equal(120, volunteers.Length);
 		Assert.Contains(volunteers, x => x != null);
 		Assert.All(volunteers.Where(x => x != null), x => Assert.Contains(x.StringId, new[] { "imperial_recruit", "imperial_noble_cavalry" }));

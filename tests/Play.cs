@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Xml.Linq;
 using TaleWorlds.CampaignSystem;
+using TaleWorlds.Library;
 using TaleWorlds.MountAndBlade;
+using TaleWorlds.ObjectSystem;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -33,7 +35,14 @@ internal static class Play
 		MBSubModuleBase.LoadModule(Program.ModuleFolder);
 	}
 
+	/// <summary>
+	/// The text of the open pop-up.
+	/// </summary>
+	public static string PopUp => ((InquiryData)InformationManager.OpenInquiry).Text;
+
 	public static string RecordFile => Path.Combine(Program.ModuleFolder, "bin", "Win64_Shipping_Client", "CampaignSaves", Campaign.Current.UniqueGameId + "_culture_record.xml");
+
+	public static T Find<T>(string id) where T : MBObjectBase => MBObjectManager.Instance.GetObject<T>(id);
 
 	/// <summary>
 	/// Builds the world from its kingdoms and clans and starts a new campaign (or the campaign of the

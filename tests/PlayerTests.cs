@@ -3,15 +3,12 @@ using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.Settlements;
 using TaleWorlds.Core;
 using TaleWorlds.Library;
-using TaleWorlds.ObjectSystem;
 using TaleWorlds.ScreenSystem;
 using Xunit;
 
 public class PlayerTests
 {
 	private static object Shown(string property) => Program.Screen.GetValue(property);
-
-	private static string PopUp => ((InquiryData)InformationManager.OpenInquiry).Text;
 
 	[Fact]
 	public void ThePlayerPicksTheClanCulture()
@@ -28,7 +25,7 @@ public class PlayerTests
 
 		Play.Run("option castle force_change_player_clan_culture_menu_option", "pick sturgia", "option castle view_culture_rating_menu_option", "click ViewClanCultureRating");
 		Assert.Equal("sturgia", Clan.PlayerClan.Culture.StringId);
-		Assert.Equal("Vlandia: 0\nSturgia: 100\nEmpire: 0\n", PopUp);
+		Assert.Equal("Vlandia: 0\nSturgia: 100\nEmpire: 0\n", Play.PopUp);
 		Play.Run("yes", "click Close");
 	}
 
@@ -44,7 +41,7 @@ public class PlayerTests
 		Assert.Equal(new[] { "sturgia", "empire" }, selection.InquiryElements.Select(x => x.Title));
 
 		Assert.Contains("West has changed culture from Vlandia to Empire", Play.Run("pick empire", "option castle view_culture_rating_menu_option", "click ViewKingdomCultureRating"));
-		Assert.Equal("Vlandia: 0\nSturgia: 0\nEmpire: 100\n", PopUp);
+		Assert.Equal("Vlandia: 0\nSturgia: 0\nEmpire: 100\n", Play.PopUp);
 		Play.Run("yes", "click Close");
 	}
 
@@ -57,7 +54,7 @@ public class PlayerTests
 		Play.Run("option town_keep view_culture_rating_menu_option", "click PrevPage");
 		Assert.Equal(new object[] { "A", "Current: Sturgia", "Toward: Empire", "E", "1", false, true }, new[] { "Settlement1", "Settlement1CurrentCulture", "Settlement1TowardCulture", "Settlement5", "CurrentPage", "PrevPageEnable", "NextPageEnable" }.Select(Shown));
 		Play.Run("click ViewSettlement1CultureRating");
-		Assert.Equal("Vlandia: 0\nSturgia: 100\nEmpire: 0\n", PopUp);
+		Assert.Equal("Vlandia: 0\nSturgia: 100\nEmpire: 0\n", Play.PopUp);
 
 		Play.Run("yes", "click NextPage");
 		Assert.Equal(new object[] { "F", null, false, "2", true, false }, new[] { "Settlement1", "Settlement2", "PauseResumeButton2", "CurrentPage", "PrevPageEnable", "NextPageEnable" }.Select(Shown));
@@ -75,11 +72,11 @@ public class PlayerTests
 
 		Play.Run("option town_keep view_culture_rating_menu_option", "click PauseResumeSettlement1", "days 11");
 		Assert.Equal("Resume", Shown("PauseResumeButton1String"));
-		Assert.Equal(new[] { "sturgia", "sturgia", "empire" }, new[] { "a", "av", "b" }.Select(x => MBObjectManager.Instance.GetObject<Settlement>(x).Culture.StringId));
+		Assert.Equal(new[] { "sturgia", "sturgia", "empire" }, new[] { "a", "av", "b" }.Select(x => Play.Find<Settlement>(x).Culture.StringId));
 
 		Play.Run("click PauseResumeSettlement1", "days 11");
 		Assert.Equal("Pause", Shown("PauseResumeButton1String"));
-		Assert.Equal(new[] { "empire", "empire" }, new[] { "a", "av" }.Select(x => MBObjectManager.Instance.GetObject<Settlement>(x).Culture.StringId));
+		Assert.Equal(new[] { "empire", "empire" }, new[] { "a", "av" }.Select(x => Play.Find<Settlement>(x).Culture.StringId));
 		Play.Run("click Close");
 	}
 }

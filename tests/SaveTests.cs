@@ -2,8 +2,6 @@ using System.Linq;
 using System.Xml.Linq;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.Settlements;
-using TaleWorlds.Library;
-using TaleWorlds.ObjectSystem;
 using Xunit;
 
 public class SaveTests
@@ -27,7 +25,7 @@ public class SaveTests
 		return new[] { "ViewSettlement1CultureRating", "ViewClanCultureRating", "ViewKingdomCultureRating" }.Select(x =>
 		{
 			Play.Run("click " + x);
-			string text = ((InquiryData)InformationManager.OpenInquiry).Text;
+			string text = Play.PopUp;
 			Play.Run("yes");
 			return text;
 		}).ToArray();
@@ -55,7 +53,7 @@ public class SaveTests
 
 		Play.Start(World, campaignId);
 
-		Assert.Equal(new[] { "empire", "empire", "empire" }, new[] { "a", "av", "b" }.Select(x => MBObjectManager.Instance.GetObject<Settlement>(x).Culture.StringId));
+		Assert.Equal(new[] { "empire", "empire", "empire" }, new[] { "a", "av", "b" }.Select(x => Play.Find<Settlement>(x).Culture.StringId));
 		Assert.Equal("sturgia", Kingdom.All.Single().Culture.StringId);
 		Play.Run("option town_keep view_culture_rating_menu_option");
 		Assert.Equal("Resume", Program.Screen.GetValue("PauseResumeButton1String"));
@@ -70,7 +68,7 @@ public class SaveTests
 
 		Play.Run("kingdom founded player", "option town_keep view_culture_rating_menu_option", "click ViewKingdomCultureRating");
 
-		Assert.Equal("Vlandia: 0\nSturgia: 0\nEmpire: 100\n", ((InquiryData)InformationManager.OpenInquiry).Text);
+		Assert.Equal("Vlandia: 0\nSturgia: 0\nEmpire: 100\n", Play.PopUp);
 		Play.Run("yes", "click Close");
 	}
 }

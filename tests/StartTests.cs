@@ -13,7 +13,7 @@ public class StartTests
 	[Fact]
 	public void LoadReadsTheConfigBesideTheDllAndFailsOnAMalformedOne()
 	{
-		Play.Run();
+		Play.Run(); // the module as built is loaded first
 		string copy = Path.Combine(Path.GetTempPath(), "ChangingCulture-" + Guid.NewGuid());
 		foreach (string file in Directory.GetFiles(Program.ModuleFolder, "*", SearchOption.AllDirectories))
 		{
