@@ -269,7 +269,6 @@ namespace TaleWorlds.CampaignSystem.GameMenus
 	{
 		public enum LeaveType
 		{
-			Default,
 			Trade
 		}
 
