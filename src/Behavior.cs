@@ -80,6 +80,10 @@ namespace ChangingCulture
         private void CultureSetUp(CampaignGameStarter campaignGameStarter)
         {
             xmlManager = new XmlManager();
+            // Records and the ask timer are static, so a campaign loaded after another starts
+            // without the earlier one's.
+            records.Clear();
+            askedTime = CampaignTime.Zero;
             // The culture list has to be filled before LoadCultureFromXml, because CreateRecord
             // builds its default ratings from it.
             currentCulturelist = GetCurrentCultureList();

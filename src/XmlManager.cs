@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -257,7 +258,7 @@ namespace ChangingCulture
                     {
                         float val = 0;
                         // An unparsable value is recorded as 0.
-                        float.TryParse(attribute.Value, out val);
+                        float.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out val);
 
                         CultureRating rating = new CultureRating(culture, val);
                         res.Add(rating);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using TaleWorlds.CampaignSystem;
@@ -50,8 +51,21 @@ public class SaveTests
 		string campaignId = PauseAndSave();
 		string[] ratings = RatingPopUps();
 		Play.Run("click Close");
-
-		Play.Start(World, campaignId);
+		// A fractional affectPoint saves fractional ratings; the game may run with a comma decimal separator.
+		XElement record = XElement.Load(Play.RecordFile);
+		record.Element("settlement").Element("rating").SetAttributeValue("empire", 55.5f);
+		record.Save(Play.RecordFile);
+		ratings[0] = ratings[0].Replace("Empire: 55", "Empire: 55.5");
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Play.Start(World, campaignId);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 
 		Assert.Equal(new[] { "empire", "empire", "empire" }, new[] { "a", "av", "b" }.Select(x => Play.Find<Settlement>(x).Culture.StringId));
 		Assert.Equal("sturgia", Kingdom.All.Single().Culture.StringId);

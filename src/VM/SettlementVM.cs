@@ -188,9 +188,8 @@ namespace ChangingCulture.VM
 			foreach (Village village in settlement.BoundVillages)
 			{
 				// Looks for the village among the list Behavior returns for true, limited to
-				// places of the settlement's culture. It matches on an equal name or a name that
-				// contains the village name.
-				Settlement tmpSettlement = Behavior.GetSettlementList(true).Where(x => x.Culture == settlement.Culture).FirstOrDefault(x => x.Name == village.Name || x.Name.ToString().Contains(village.Name.ToString()));
+				// places of the settlement's culture. It matches on an equal name.
+				Settlement tmpSettlement = Behavior.GetSettlementList(true).Where(x => x.Culture == settlement.Culture).FirstOrDefault(x => x.Name == village.Name || x.Name.ToString().Equals(village.Name.ToString()));
 				if (tmpSettlement != null) Behavior.GetCultureRecord(tmpSettlement).isPause = !pause;
 			}
 			// Rebuilds the page so the button labels show the new pause state.
