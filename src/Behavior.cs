@@ -495,7 +495,7 @@ namespace ChangingCulture
                     currentCulture = ((Kingdom)mbObjectBase).Culture;
                     // Kingdom's Culture is set through Util.GetInstanceProperty instead of direct
                     // assignment.
-                    Util.GetInstanceProperty((Kingdom)mbObjectBase, "Culture").SetValue((Kingdom)mbObjectBase, newCulture);
+                    Util.GetInstanceProperty((Kingdom)mbObjectBase, "Culture").SetValue(mbObjectBase, newCulture);
                     break;
                 case "Hero":
                     currentCulture = ((Hero)mbObjectBase).Culture;
@@ -512,9 +512,7 @@ namespace ChangingCulture
 
         private static void SetVolunteerType(Hero notable, CultureObject culture)
         {
-            CharacterObject[] GetVolunteer = Behavior.GetVolunteer(culture == null ? notable.Culture : culture);
-            notable.VolunteerTypes = GetVolunteer;
-            
+            notable.VolunteerTypes = GetVolunteer(culture == null ? notable.Culture : culture);
         }
 
         private static bool isVolunteer(CultureObject culture, CultureVolunteers volunteers, CharacterObject unit)
@@ -589,8 +587,7 @@ namespace ChangingCulture
             ratings = ratings ?? SetCultureRatingList(mbObject);
             CultureRecord record = new CultureRecord(mbObject, currentCulture, currentCulture, ratings, isPause);
             records.Add(record);
-            // records.Last() is the record that was just added, because Add appends it.
-            return records.Last();
+            return record;
         }
 
         private static void UpdateCultureRatingRecord(MBObjectBase mbObject)
@@ -683,12 +680,11 @@ namespace ChangingCulture
                     // 100. FirstOrDefault gives null for a culture missing from that list, and
                     // .rating then throws.
                     float kingdomProportion = kingdomCultureProportion.FirstOrDefault(x => x.culture == rating.culture).rating;
-                    bool isAdd;
                     if (rating.rating < kingdomProportion) overCount++;
                     if (rating.rating > kingdomProportion) belowCount++;
                     // A rating below the kingdom's share of its culture rises toward it; any other
                     // drops by one step.
-                    SetCultureRatingValue(rating, isAdd = rating.rating < kingdomProportion);
+                    SetCultureRatingValue(rating, rating.rating < kingdomProportion);
                 }
                 if ((overCount != belowCount) && overCount > 0 && belowCount > 0)
                 {
@@ -772,20 +768,17 @@ namespace ChangingCulture
 
         private static CultureObject GetKingdomCulture(Clan clan)
         {
-            CultureObject kingdomCulture = clan.Kingdom.Culture;
-            return kingdomCulture != null ? kingdomCulture : null;
+            return clan.Kingdom.Culture;
         }
 
         private static CultureObject GetOwnerClanCulture(Settlement settlement)
         {
-            CultureObject clanCulture = settlement.OwnerClan.Culture;
-            return clanCulture != null ? clanCulture : null;
+            return settlement.OwnerClan.Culture;
         }
 
         internal static CultureObject GetCultureObject(string id)
         {
-            CultureObject cultureObject = MBObjectManager.Instance.GetObject<CultureObject>(id);
-            return cultureObject != null ? cultureObject : null;
+            return MBObjectManager.Instance.GetObject<CultureObject>(id);
         }
 
         internal static List<Clan> GetClanList()
@@ -813,7 +806,7 @@ namespace ChangingCulture
             CultureRecord record = records.FirstOrDefault(x => x.mbObject == mBObject);
             if (record != null)
             {
-                foreach (CultureRating rating in record?.culturesRating)
+                foreach (CultureRating rating in record.culturesRating)
                 {
                     cultureRecord += $"{rating.culture}" + ": " + $"{rating.rating}" + "\n";
                 }
@@ -831,8 +824,7 @@ namespace ChangingCulture
             // Notables change quietly, so a settlement change does not list every notable.
             if (mbObjectBase.GetType().Name == "Hero") return;
             if (currentCulture == newCulture) return;
-            string c = "{=culture_change}{name} has changed culture from {culture} to {new_culture}";
-            TextObject description = new TextObject(c);
+            TextObject description = new TextObject("{=culture_change}{name} has changed culture from {culture} to {new_culture}");
             description.SetTextVariable("name", GetMBObjectName(mbObjectBase));
             description.SetTextVariable("culture", currentCulture.Name);
             description.SetTextVariable("new_culture", newCulture.Name);

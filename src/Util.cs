@@ -12,15 +12,13 @@ namespace ChangingCulture
 		internal static PropertyInfo GetInstanceProperty<T>(T instance, string propertyName)
 		{
 			BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-			PropertyInfo propertyInfo = typeof(T).GetProperty(propertyName, flags);
-			return propertyInfo;
+			return typeof(T).GetProperty(propertyName, flags);
 		}
 
 		internal static FieldInfo GetInstanceField<T>(T instance, string fieldName)
 		{
 			BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-			FieldInfo fieldInfo = typeof(T).GetField(fieldName, flags);
-			return fieldInfo;
+			return typeof(T).GetField(fieldName, flags);
 		}
 	}
 }
