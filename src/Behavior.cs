@@ -288,13 +288,13 @@ namespace ChangingCulture
         private void ChangePlayerKingdomCulture()
         {
             TextObject selectCultureText = new TextObject("Select");
-            TextObject currentClanCulture = new TextObject($"Current: {Clan.PlayerClan.Kingdom.Culture?.Name}");
+            TextObject currentKingdomCulture = new TextObject($"Current: {Clan.PlayerClan.Kingdom.Culture?.Name}");
             TextObject confirmText = new TextObject("Confirm");
             TextObject cancelText = new TextObject("Cancel");
             MBInformationManager.ShowMultiSelectionInquiry(
                 new MultiSelectionInquiryData(
                     selectCultureText.ToString(),
-                    currentClanCulture.ToString(),
+                    currentKingdomCulture.ToString(),
                     GetKingdomCultureOption(), true, 1, confirmText.ToString(), cancelText.ToString(),
                     selected =>
                     {
@@ -556,7 +556,7 @@ namespace ChangingCulture
                 // With EliteTroopProb of 10, a classChance of 90 to 99 picks from nobles, which is
                 // 10% of slots. If that list is empty, the culture's basic or elite basic troop is
                 // used instead.
-                List<CharacterObject> class1ListSoldiers = classChance >= 100 - SubModule.Config.EliteTroopProb ? nobles : soldiers;
+                List<CharacterObject> classSoldiers = classChance >= 100 - SubModule.Config.EliteTroopProb ? nobles : soldiers;
                 if (randomChance <= 40)
                 {
                     outputCharacterObjects[i] = null;
@@ -564,7 +564,7 @@ namespace ChangingCulture
                 }
                 else
                 {
-                    outputCharacterObjects[i] = class1ListSoldiers.Count == 0 ? basicAndEliteTroops[random.Next(2)] : class1ListSoldiers[random.Next(class1ListSoldiers.Count)];
+                    outputCharacterObjects[i] = classSoldiers.Count == 0 ? basicAndEliteTroops[random.Next(2)] : classSoldiers[random.Next(classSoldiers.Count)];
                     
                 }
 
@@ -653,13 +653,13 @@ namespace ChangingCulture
         {
             // Ties go to the earlier culture in the list because the comparison is strict.
             // All-zero ratings give null.
-            float maxContent = 0;
+            float maxRating = 0;
             CultureObject culture = null;
             foreach (CultureRating rating in culturesRating)
             {
-                if (maxContent < rating.rating)
+                if (maxRating < rating.rating)
                 {
-                    maxContent = rating.rating;
+                    maxRating = rating.rating;
                     culture = rating.culture;
                 }
             }
@@ -692,8 +692,8 @@ namespace ChangingCulture
                     // top-rated culture is stepped once per extra one. For example, with 3 below
                     // and 1 above, it rises twice.
                     CultureRating cultureRating = cultureRecord.culturesRating.FirstOrDefault(x => x.culture == GetMaxCultureByRating(cultureRecord.culturesRating));
-                    int min = (overCount > belowCount) ? (overCount - belowCount) : (belowCount - overCount);
-                    for (int i = 0; i < min; i++) SetCultureRatingValue(cultureRating, overCount <= belowCount);
+                    int difference = (overCount > belowCount) ? (overCount - belowCount) : (belowCount - overCount);
+                    for (int i = 0; i < difference; i++) SetCultureRatingValue(cultureRating, overCount <= belowCount);
                 }
             }
         }
@@ -802,20 +802,20 @@ namespace ChangingCulture
 
         internal static void ViewCultureRecord(MBObjectBase mBObject)
         {
-            String cultureRecord = "";
+            String ratingText = "";
             CultureRecord record = records.FirstOrDefault(x => x.mbObject == mBObject);
             if (record != null)
             {
                 foreach (CultureRating rating in record.culturesRating)
                 {
-                    cultureRecord += $"{rating.culture}" + ": " + $"{rating.rating}" + "\n";
+                    ratingText += $"{rating.culture}" + ": " + $"{rating.rating}" + "\n";
                 }
             }
             // The report reads only existing records and never creates one, unlike
             // GetCultureRecord.
-            if (!(cultureRecord.Length > 0)) cultureRecord = "There isn't any culture rating record for " + GetMBObjectName(mBObject);
+            if (!(ratingText.Length > 0)) ratingText = "There isn't any culture rating record for " + GetMBObjectName(mBObject);
             TextObject title = new TextObject(GetMBObjectName(mBObject) + " Culture Rating");
-            InformationManager.ShowInquiry(new InquiryData(title.ToString(), cultureRecord, true, false,
+            InformationManager.ShowInquiry(new InquiryData(title.ToString(), ratingText, true, false,
                 "OK", "", () => { }, () => { }, "", 0f, null), true);
         }
 

@@ -72,7 +72,7 @@ namespace ChangingCulture
             XDocument xDocument = XDocument.Load(filePath);
             xDocument.Element("root").Elements().Remove();
 
-            XDocument WritePlayerKingdomCulture(XDocument doc)
+            XDocument WriteKingdomCulture(XDocument doc)
             {
                 XElement root = doc.Element("root");
 
@@ -171,7 +171,7 @@ namespace ChangingCulture
 
             if (SubModule.Config.EnableChangeKingdomCulture)
             {
-                xDocument = WritePlayerKingdomCulture(xDocument);
+                xDocument = WriteKingdomCulture(xDocument);
             }
 
             if (SubModule.Config.EnableChangeClanCulture)
