@@ -25,7 +25,7 @@ namespace ChangingCulture
             folderPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CampaignSaves");
             CreateFolderIfNeeded();
             SetFilePath();
-            CreateCampaignFileOfNeeded();
+            CreateCampaignFileIfNeeded();
         }
 
         void CreateFolderIfNeeded()
@@ -47,7 +47,7 @@ namespace ChangingCulture
 
         internal string GetFilePath() => filePath;
 
-        void CreateCampaignFileOfNeeded()
+        void CreateCampaignFileIfNeeded()
         {
             if (!File.Exists(filePath))
             {
@@ -68,7 +68,7 @@ namespace ChangingCulture
         /// </summary>
         internal void ChangeCultureRecordXml()
         {
-            CreateCampaignFileOfNeeded();
+            CreateCampaignFileIfNeeded();
             XDocument xDocument = XDocument.Load(filePath);
             xDocument.Element("root").Elements().Remove();
 

@@ -11,16 +11,16 @@ namespace ChangingCulture.CustomClass
 	class CultureRecord
 	{
 		internal MBObjectBase mbObject;
-		internal CultureObject originCulrure;
-		internal CultureObject currentCulrure;
+		internal CultureObject originCulture;
+		internal CultureObject currentCulture;
 		internal List<CultureRating> culturesRating;
 		internal bool isPause;
 
-		public CultureRecord(MBObjectBase mbObject, CultureObject originCulrure, CultureObject currentCulrure, List<CultureRating> culturesRating, bool isPause)
+		public CultureRecord(MBObjectBase mbObject, CultureObject originCulture, CultureObject currentCulture, List<CultureRating> culturesRating, bool isPause)
 		{
 			this.mbObject = mbObject;
-			this.originCulrure = originCulrure;
-			this.currentCulrure = currentCulrure;
+			this.originCulture = originCulture;
+			this.currentCulture = currentCulture;
 			this.culturesRating = culturesRating;
 			this.isPause = isPause;
 		}

@@ -238,31 +238,31 @@ namespace ChangingCulture.VM
 					// The toward culture is the player clan's highest-rated culture, so every slot
 					// shows the same value.
 					this.Settlement1TowardCulture = toward + Behavior.GetMaxCultureByRating(Behavior.GetCultureRecord(Clan.PlayerClan).culturesRating).Name.ToString();
-					this.PauseResumeButton1String = this.SetPauseReumeButtonText(Behavior.GetCultureRecord(selected[index]).isPause);
+					this.PauseResumeButton1String = this.SetPauseResumeButtonText(Behavior.GetCultureRecord(selected[index]).isPause);
 					break;
 				case 1:
 					this.Settlement2 = this.selected[index].Name.ToString();
 					this.Settlement2CurrentCulture = current + this.selected[index].Culture.Name.ToString();
 					this.Settlement2TowardCulture = toward + Behavior.GetMaxCultureByRating(Behavior.GetCultureRecord(Clan.PlayerClan).culturesRating).Name.ToString();
-					this.PauseResumeButton2String = this.SetPauseReumeButtonText(Behavior.GetCultureRecord(selected[index]).isPause);
+					this.PauseResumeButton2String = this.SetPauseResumeButtonText(Behavior.GetCultureRecord(selected[index]).isPause);
 					break;
 				case 2:
 					this.Settlement3 = this.selected[index].Name.ToString();
 					this.Settlement3CurrentCulture = current + this.selected[index].Culture.Name.ToString();
 					this.Settlement3TowardCulture = toward + Behavior.GetMaxCultureByRating(Behavior.GetCultureRecord(Clan.PlayerClan).culturesRating).Name.ToString();
-					this.PauseResumeButton3String = this.SetPauseReumeButtonText(Behavior.GetCultureRecord(selected[index]).isPause);
+					this.PauseResumeButton3String = this.SetPauseResumeButtonText(Behavior.GetCultureRecord(selected[index]).isPause);
 					break;
 				case 3:
 					this.Settlement4 = this.selected[index].Name.ToString();
 					this.Settlement4CurrentCulture = current + this.selected[index].Culture.Name.ToString();
 					this.Settlement4TowardCulture = toward + Behavior.GetMaxCultureByRating(Behavior.GetCultureRecord(Clan.PlayerClan).culturesRating).Name.ToString();
-					this.PauseResumeButton4String = this.SetPauseReumeButtonText(Behavior.GetCultureRecord(selected[index]).isPause);
+					this.PauseResumeButton4String = this.SetPauseResumeButtonText(Behavior.GetCultureRecord(selected[index]).isPause);
 					break;
 				case 4:
 					this.Settlement5 = this.selected[index].Name.ToString();
 					this.Settlement5CurrentCulture = current + this.selected[index].Culture.Name.ToString();
 					this.Settlement5TowardCulture = toward + Behavior.GetMaxCultureByRating(Behavior.GetCultureRecord(Clan.PlayerClan).culturesRating).Name.ToString();
-					this.PauseResumeButton5String = this.SetPauseReumeButtonText(Behavior.GetCultureRecord(selected[index]).isPause);
+					this.PauseResumeButton5String = this.SetPauseResumeButtonText(Behavior.GetCultureRecord(selected[index]).isPause);
 					break;
 			}
 		}
@@ -270,7 +270,7 @@ namespace ChangingCulture.VM
 		/// <summary>
 		/// A paused settlement offers Resume, and a running one offers Pause.
 		/// </summary>
-		internal String SetPauseReumeButtonText(bool isPause)
+		internal String SetPauseResumeButtonText(bool isPause)
 		{
 			return isPause ? "Resume" : "Pause";
 		}
