@@ -465,8 +465,8 @@ namespace ChangingCulture
             {
                 CultureObject maxCulture = GetMaxCultureByRating(cultureRecord.culturesRating);
                 // The cast assumes a Settlement, so callers must only pass settlements.
-                Settlement tempSettlement = (Settlement)mbObject;
-                foreach (Hero notable in tempSettlement.Notables)
+                Settlement settlement = (Settlement)mbObject;
+                foreach (Hero notable in settlement.Notables)
                 {
                     SetCulture(notable, maxCulture);
                     

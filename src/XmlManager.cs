@@ -249,8 +249,8 @@ namespace ChangingCulture
 
             if (ele != null)
             {
-                IEnumerable<XAttribute> rat = ele.Element("rating")?.Attributes() ?? new List<XAttribute>();
-                foreach (XAttribute attribute in rat)
+                IEnumerable<XAttribute> ratingAttributes = ele.Element("rating")?.Attributes() ?? new List<XAttribute>();
+                foreach (XAttribute attribute in ratingAttributes)
                 {
                     // Attributes naming unknown cultures are skipped.
                     CultureObject culture = Behavior.GetCultureObject(attribute.Name.ToString());

@@ -189,8 +189,8 @@ namespace ChangingCulture.VM
 			{
 				// Looks for the village among the list Behavior returns for true, limited to
 				// places of the settlement's culture. It matches on an equal name.
-				Settlement tmpSettlement = Behavior.GetSettlementList(true).Where(x => x.Culture == settlement.Culture).FirstOrDefault(x => x.Name == village.Name || x.Name.ToString().Equals(village.Name.ToString()));
-				if (tmpSettlement != null) Behavior.GetCultureRecord(tmpSettlement).isPause = !pause;
+				Settlement villageSettlement = Behavior.GetSettlementList(true).Where(x => x.Culture == settlement.Culture).FirstOrDefault(x => x.Name == village.Name || x.Name.ToString().Equals(village.Name.ToString()));
+				if (villageSettlement != null) Behavior.GetCultureRecord(villageSettlement).isPause = !pause;
 			}
 			// Rebuilds the page so the button labels show the new pause state.
 			this.ReloadLayer();
